@@ -244,7 +244,7 @@ namespace Hosui
             {
                 AutoUpgradeEnabled = true,
                 InitialDirectory = Context.RootDirectory,
-                Filter = "華和梨辞書ファイル|*.kis|AYA 辞書ファイル|*.dic|すべてのファイル|*.*",
+                Filter = DictionaryFile.FileFilter,
                 FilterIndex = 0,
                 Multiselect = false,
                 CheckFileExists = true,
