@@ -549,12 +549,25 @@ namespace Hosui
 
         private void EntryAddMenuItem_Click(object sender, RoutedEventArgs e)
         {
+            // Opened without an Entry, the dialog builds a new one, which goes to the engine as a
+            // POST once it is added.
+            var dialog = new EntryDialog() { Owner = this };
 
+            if (dialog.ShowDialog() == true)
+            {
+                Context.Module.Entries.Add(dialog.Entry);
+            }
         }
 
         private void EntryEditMenuItem_Click(object sender, RoutedEventArgs e)
         {
+            var dialog = new EntryDialog()
+            {
+                Entry = (DebugEntry)((FrameworkElement)sender).DataContext,
+                Owner = this,
+            };
 
+            dialog.ShowDialog();
         }
 
         /// <summary>
@@ -570,7 +583,7 @@ namespace Hosui
                 return;
             }
 
-            string[] names = entry.Name.Split('.');
+            string[] names = entry.FullPath.Split('.');
 
             var parent = Context.Module.Entries;
 

@@ -12,8 +12,8 @@ namespace Hosui.Debugger
     public abstract partial class AbstractModule : IDebuggable, System.IDisposable
     {
         /// <summary>
-        /// Only the top-level Entries collection is watched. Additions to an entry's SubEntries are
-        /// not sent to the engine.
+        /// The top-level Entries collection is watched here, and each SubEntries collection as
+        /// RefreshVariables creates it, so additions and removals at any level reach the engine.
         /// </summary>
         public AbstractModule()
         {
@@ -179,6 +179,7 @@ namespace Hosui.Debugger
                     if ((entry = pool.FirstOrDefault(p => p.Name == names[i])) == null)
                     {
                         entry = new Entry(names[i], parent);
+                        entry.SubEntries.CollectionChanged += new NotifyCollectionChangedEventHandler(Variables_CollectionChanged);
                         pool.Add(entry);
                     }
 
@@ -206,9 +207,10 @@ namespace Hosui.Debugger
         /// </param>
         private void CreateVariable(Entry entry)
         {
-            // The engine receives the name as Reference0 and the values from Reference1 on.
+            // The engine receives the full dotted name as Reference0 and the values from Reference1
+            // on.
             var param = new List<string>();
-            param.Add(entry.Name);
+            param.Add(entry.FullPath);
             param.AddRange(entry.Values);
 
             Debug(ShioriVerbs.Post, "Variable", param.ToArray());
@@ -227,7 +229,7 @@ namespace Hosui.Debugger
         private void UpdateVariable(Entry variable)
         {
             var param = new List<string>();
-            param.Add(variable.Name);
+            param.Add(variable.FullPath);
             param.AddRange(variable.Values);
 
             Debug(ShioriVerbs.Put, "Variable", param.ToArray());
@@ -245,7 +247,7 @@ namespace Hosui.Debugger
             // refresh.
             variable.PropertyChanged -= new PropertyChangedEventHandler(Variable_PropertyChanged);
 
-            Debug(ShioriVerbs.Delete, "Variable", variable.Name);
+            Debug(ShioriVerbs.Delete, "Variable", variable.FullPath);
         }
 
         private void Variables_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)

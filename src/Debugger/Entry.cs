@@ -102,15 +102,21 @@ namespace Hosui.Debugger
                 if (_value != value)
                 {
                     _value = value;
-                    OnPropertyChanged("Value");
 
                     if (_value != null)
                     {
                         // Splitting on '\n' and trimming also drops the '\r' of CRLF line ends. A
                         // null Value leaves Values and IsArray as they were.
                         _values = _value.Split('\n').Select(p => p.Trim()).ToArray();
+                        // The join put a comma at the end of every line but the last.
+                        for (int i = 0; i < _values.Length - 1; i++)
+                            if (_values[i].EndsWith(","))
+                                _values[i] = _values[i].Substring(0, _values[i].Length - 1);
                         IsArray = _values != null ? _values.Length > 1 : false;
                     }
+
+                    // Raised once Values is set, so a handler reads the new values.
+                    OnPropertyChanged("Value");
                 }
             }
         }
