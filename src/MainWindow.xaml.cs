@@ -295,6 +295,12 @@ namespace Hosui
                 return;
             }
 
+            //変更された物があるか確認
+            if (!CheckModifiedFiles())
+            {
+                return;
+            }
+
             // Keeps the recent list most-recent-first without duplicates. A reopened project is
             // moved to the front rather than inserted again.
             if (Settings.Current.RecentProjects.Contains(directory))
@@ -313,8 +319,7 @@ namespace Hosui
                 Settings.Current.RecentProjects.RemoveAt(5);
             }
 
-            // The context is rooted at ghost\master, not at the selected folder. Replacing it
-            // drops the previous project's open tabs without asking to save them.
+            // The context is rooted at ghost\master, not at the selected folder.
             Context = new HosuiContext(Path.Combine(directory, @"ghost\master"));
         }
 
@@ -544,7 +549,51 @@ namespace Hosui
 
         private void ExplorerDeleteMenuItem_Click(object sender, RoutedEventArgs e)
         {
+            FrameworkElement item = (FrameworkElement)sender;
+            FileEntry file = item.DataContext as FileEntry;
+            if (file == null)
+            {
+                return;
+            }
 
+            if (MessageBox.Show(file.Name + " を削除しますか？",
+                "豊水",
+                System.Windows.Forms.MessageBoxButtons.YesNo,
+                System.Windows.Forms.MessageBoxIcon.Warning,
+                System.Windows.Forms.MessageBoxDefaultButton.Button2) != System.Windows.Forms.DialogResult.Yes)
+            {
+                return;
+            }
+
+            try
+            {
+                if (Directory.Exists(file.FullPath))
+                {
+                    Directory.Delete(file.FullPath, true);
+                }
+                else
+                {
+                    File.Delete(file.FullPath);
+                }
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                MessageBox.Show(file.Name + " を削除できませんでした。\n\n" + ex.Message, "豊水");
+                return;
+            }
+
+            // The file, or a file in the folder, closes its tab.
+            foreach (IEditableFile opened in Context.EditingFiles.Where(f => f.FullPath != null &&
+                (string.Equals(f.FullPath, file.FullPath, StringComparison.OrdinalIgnoreCase) ||
+                 f.FullPath.StartsWith(file.FullPath + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))).ToList())
+            {
+                Context.EditingFiles.Remove(opened);
+            }
+            Context.RefreshTaskList();
+
+            // The clicked tree item sits in the Items of its parent folder, or of the root.
+            var container = (TreeViewItem)((ContextMenu)item.Parent).PlacementTarget;
+            ((ICollection<FileEntry>)ItemsControl.ItemsControlFromItemContainer(container).ItemsSource).Remove(file);
         }
 
         private void EntryAddMenuItem_Click(object sender, RoutedEventArgs e)
