@@ -117,10 +117,14 @@ namespace Hosui.TextEditor
         }
         #endregion
 
+        /// <summary>
+        /// The editor takes the highlighting that the file's extension selects.
+        /// </summary>
         private void SetPath(string path)
         {
             _fullPath = path;
             FileName = Path.GetFileName(path);
+            _editor.TextEditor.Document.HighlightingStrategy = HighlightingManager.Manager.FindHighlighterForFile(path);
         }
     }
 }
