@@ -351,8 +351,11 @@ namespace Hosui
                     System.Windows.Forms.MessageBoxDefaultButton.Button1))
                 {
                     case System.Windows.Forms.DialogResult.Yes:
-                        //保存する
-                        item.SaveFile();
+                        //保存する。保存できなければ中断
+                        if (!item.SaveFile())
+                        {
+                            return false;
+                        }
                         break;
                     case System.Windows.Forms.DialogResult.No:
                         //保存しない
