@@ -272,16 +272,16 @@ namespace Hosui.Debugger
                     break;
 
                 // For a replaced item, the old one is deleted on the engine before the new one is
-                // created.
+                // created. A Reset (Clear) carries neither list, so it sends nothing.
                 case NotifyCollectionChangedAction.Replace:
                 case NotifyCollectionChangedAction.Reset:
                 {
-                    foreach (Entry variable in e.OldItems)
+                    foreach (Entry variable in e.OldItems ?? new Entry[0])
                     {
                         DeleteVariable(variable);
                     }
 
-                    foreach (Entry variable in e.NewItems)
+                    foreach (Entry variable in e.NewItems ?? new Entry[0])
                     {
                         CreateVariable(variable);
                     }
