@@ -58,11 +58,19 @@ namespace Hosui.Debugger
                 if (_name != value)
                 {
                     _name = value;
-                    // The cached path is cleared so the next read rebuilds it from the new name.
-                    _fullPath = null;
+                    // The cached paths, this entry's and its descendants', are cleared so the next
+                    // read rebuilds them from the new name.
+                    ClearFullPath();
                     OnPropertyChanged("Name");
                 }
             }
+        }
+
+        private void ClearFullPath()
+        {
+            _fullPath = null;
+            foreach (Entry entry in _subEntries)
+                entry.ClearFullPath();
         }
 
         public Entry Parent
