@@ -23,14 +23,14 @@ namespace Hosui
             System.Windows.Forms.Application.EnableVisualStyles();
             // Settings and syntax files are resolved from the executable's folder, not the working
             // directory.
-            string AppDir = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-            _path = Path.Combine(AppDir, "setting.xml");
+            string appDir = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+            _path = Path.Combine(appDir, "setting.xml");
             Settings.Load(_path);
 
             // Syntax definitions in the executable's folder must be registered before any editor
             // loads a highlighting mode.
             HighlightingManager.Manager.AddSyntaxModeFileProvider(
-                new FileSyntaxModeProvider(AppDir));
+                new FileSyntaxModeProvider(appDir));
         }
 
         protected override void OnExit(ExitEventArgs e)

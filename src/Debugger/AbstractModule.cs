@@ -34,9 +34,9 @@ namespace Hosui.Debugger
         /// </summary>
         public string Evaluate(string script)
         {
-            var r = Debug(ShioriVerbs.Get, "Evaluate", script);
+            var values = Debug(ShioriVerbs.Get, "Evaluate", script);
 
-            return r.Length > 0 ? r[0] : string.Empty;
+            return values.Length > 0 ? values[0] : string.Empty;
         }
 
         public void Refresh()

@@ -26,15 +26,15 @@ namespace Hosui.Debugger
         public override string Debug(string request)
         {
             IntPtr hRequest = Marshal.StringToHGlobalAnsi(request);
-            int len1 = Encoding.Default.GetByteCount(request);
-            // len1 goes in as the request byte length and is then read back as the response
+            int length = Encoding.Default.GetByteCount(request);
+            // It goes in as the request byte length and is then read back as the response
             // length.
-            IntPtr hResult = debug(hRequest, ref len1);
+            IntPtr hResult = debug(hRequest, ref length);
 
             if (hResult == IntPtr.Zero)
                 return string.Empty;
 
-            string result = Marshal.PtrToStringAnsi(hResult, len1);
+            string result = Marshal.PtrToStringAnsi(hResult, length);
             // The response buffer is released with FreeHGlobal, so it must come from the matching
             // allocator on the DLL side.
             Marshal.FreeHGlobal(hResult);

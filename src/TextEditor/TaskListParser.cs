@@ -14,7 +14,7 @@ namespace Hosui.TextEditor
             {
                 using (var reader = new StreamReader(fullPath, Encoding.Default))
                 {
-                    int l = 1;
+                    int lineNumber = 1;
                     bool rem = false;
 
                     while (reader.Peek() != -1)
@@ -35,11 +35,11 @@ namespace Hosui.TextEditor
                             if (line.StartsWith("TODO:") || line.StartsWith("UNDONE:")
                                 || line.StartsWith("HACK:"))
                             {
-                                tasks.Add(new Task(line, fullPath, l));
+                                tasks.Add(new Task(line, fullPath, lineNumber));
                             }
                         }
 
-                        l++;
+                        lineNumber++;
                     }
                 }
             }
