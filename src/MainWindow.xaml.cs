@@ -279,9 +279,7 @@ namespace Hosui
                 return;
             }
 
-            string directory = dialog.SelectedPath;
-
-            OpenProject(directory);
+            OpenProject(dialog.SelectedPath);
         }
 
         /// <summary>
@@ -413,8 +411,7 @@ namespace Hosui
 
         private void RecentProjectCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            string path = (string)e.Parameter;
-            OpenProject(path);
+            OpenProject((string)e.Parameter);
         }
 
         private void CloseTabCommand_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -156,7 +156,7 @@ namespace Hosui.Debugger
         /// </summary>
         private void RefreshVariables()
         {
-            string[] variables = Debug(ShioriVerbs.Get, "Variables", new string[] { });
+            string[] variables = Debug(ShioriVerbs.Get, "Variables");
 
             // The flag stops both change handlers, so the rebuilt entries are not sent back to the
             // engine as deletes, creates or updates.

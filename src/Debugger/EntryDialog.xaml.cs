@@ -33,11 +33,10 @@ namespace Hosui.Debugger
                 BindingGroup.CommitEdit();
             else
             {
-                string n = name.Text;
                 // Each line becomes one value, and trimming removes the '\r' of CRLF.
-                string[] p = values.Text.Split('\n').Select(v => v.Trim()).ToArray();
+                string[] lines = values.Text.Split('\n').Select(v => v.Trim()).ToArray();
 
-                Entry = new Entry(n, p);
+                Entry = new Entry(name.Text, lines);
             }
 
             DialogResult = true;
