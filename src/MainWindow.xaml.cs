@@ -640,13 +640,13 @@ namespace Hosui
             // with no dot removes the entry from the root collection.
             for (int i = 1; i < names.Length; i++)
             {
-                var tmpParent = parent.FirstOrDefault(p => p.Name == names[i - 1]);
-                if (tmpParent == null)
+                var parentEntry = parent.FirstOrDefault(p => p.Name == names[i - 1]);
+                if (parentEntry == null)
                 {
                     // If any parent segment is not found, nothing is removed.
                     return;
                 }
-                parent = tmpParent.SubEntries;
+                parent = parentEntry.SubEntries;
             }
 
             parent.Remove(entry);

@@ -86,13 +86,13 @@ namespace Hosui.Debugger
                 // under "z" gives "z.y.x". It is cached after the first read.
                 if (_fullPath == null)
                 {
-                    Entry v = _parent;
+                    Entry ancestor = _parent;
                     List<string> parts = new List<string> {Name};
 
-                    while (v != null)
+                    while (ancestor != null)
                     {
-                        parts.Add(v.Name);
-                        v = v.Parent;
+                        parts.Add(ancestor.Name);
+                        ancestor = ancestor.Parent;
                     }
 
                     _fullPath = string.Join(".", Enumerable.Reverse(parts).ToArray());
